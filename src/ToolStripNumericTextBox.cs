@@ -1,0 +1,34 @@
+using System.Windows.Forms;
+
+namespace SimulationSetup
+{
+    /// <summary>
+    ///     this class is useful for creating textfields with only numbers as input
+    /// </summary>
+    class ToolStripNumericTextBox : ToolStripTextBox
+    {
+        /// <summary>
+        ///     adds the keyhook which only permits numbers as input
+        /// </summary>
+        /// <param name="keyData"></param>
+        /// <returns></returns>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            // Only allow digits
+            if (((int)keyData >= 48 && (int)keyData <= 57) || 
+                keyData == Keys.Delete || 
+                keyData == Keys.Back ||
+                keyData == (Keys.C | Keys.Control) || 
+                keyData == (Keys.V | Keys.Control) ||
+                keyData == (Keys.A | Keys.Control))
+            {
+                // Returning false lets the key go on to the text box: digits 0 to 9 on the main
+                // row (key codes 48 to 57), Delete, Backspace, and Ctrl+C, Ctrl+V and Ctrl+A.
+                return false;
+            }
+            // Returning true marks every other key as handled, so it never reaches the text box;
+            // keypad digits are dropped too.
+            return true;
+        }
+    }
+}
