@@ -42,11 +42,11 @@ namespace SimulationSetup
             this.AddKNXIPRouterButton = new System.Windows.Forms.ToolStripButton();
             this.AddKNXnetRouterButton = new System.Windows.Forms.ToolStripButton();
             this.AddSwitchButton = new System.Windows.Forms.ToolStripButton();
-            this.toolStripTextBox1 = new SimulationSetup.ToolStripNumericTextBox();
+            this.toolStripTextBox1 = new global::SimulationSetup.ToolStripNumericTextBox();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripButtonRun = new System.Windows.Forms.ToolStripButton();
             this.toolStripButtonAnalyse = new System.Windows.Forms.ToolStripButton();
-            this.workSpace1 = new SimulationSetup.WorkSpace();
+            this.workSpace1 = new global::SimulationSetup.WorkSpace();
             this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
             this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
             this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();

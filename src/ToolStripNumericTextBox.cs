@@ -30,5 +30,14 @@ namespace SimulationSetup
             // keypad digits are dropped too.
             return true;
         }
+
+        /// <summary>
+        ///     Mono hands typed characters to KeyPress only, so they go through the same key check
+        /// </summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            e.Handled = ProcessDialogKey((Keys)char.ToUpper(e.KeyChar));
+            base.OnKeyPress(e);
+        }
     }
 }
