@@ -511,10 +511,10 @@ namespace SimulationSetup
                 // Substring(7, 4) = "net1" and the folder is "C:\sim". A dot only in the folder
                 // part gives a wrong or negative length. The exception then goes to
                 // importProjectToolStripMenuItem_Click, which shows its message.
-                index = filePath.LastIndexOf('\\');
+                index = filePath.LastIndexOf(Path.DirectorySeparatorChar);
                 
                 settingsForm.ProjectName = filePath.Substring(index + 1, filePath.LastIndexOf('.') - index - 1);
-                settingsForm.ProjectFolder = filePath.Substring(0,filePath.LastIndexOf('\\'));
+                settingsForm.ProjectFolder = filePath.Substring(0,filePath.LastIndexOf(Path.DirectorySeparatorChar));
             }
             
 
