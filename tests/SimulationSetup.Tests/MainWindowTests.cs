@@ -1,0 +1,141 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using MainWindow = SimulationSetup.SimulationSetup;
+
+namespace SimulationSetup.Tests
+{
+    /// <summary>
+    /// Jobs 1, 11, 13, 14 and 16: the main window, its menus and its toolbar.
+    /// </summary>
+    public class MainWindowTests : CanvasTest
+    {
+        private static string[] Texts(ToolStripItemCollection items)
+        {
+            return items.Cast<ToolStripItem>().Where(i => !(i is ToolStripSeparator)).Select(i => i.Text).ToArray();
+        }
+
+        private ToolStripMenuItem Menu(string name)
+        {
+            return (ToolStripMenuItem)main.MainMenuStrip.Items[name];
+        }
+
+        /// <summary>
+        /// A connected network of a device and a KNXnet router on a switch, in a new project.
+        /// </summary>
+        private string NewProject()
+        {
+            Place("AddSwitchButton", 300, 300);
+            Place("AddKNXIPDeviceButton", 100, 100);
+            Place("AddKNXnetRouterButton", 500, 100);
+            Connect(new Point(100, 100), new Point(300, 300));
+            Connect(new Point(500, 100), new Point(300, 300));
+            settings.ProjectName = "net1";
+            settings.ProjectFolder = NewFolder();
+            return settings.ProjectFolder;
+        }
+
+        [Fact]
+        public void StartOpensTheMenusTheToolbarAndTheCanvasWithTheSavedDefaults()
+        {
+            Assert.Equal("SimulationBuilder", main.Text);
+            Assert.Equal(new[] { "File", "Edit" }, Texts(main.MainMenuStrip.Items));
+            Assert.Equal(new[] { "New Project", "Save Project", "Import Project" }, Texts(Menu("fileToolStripMenuItem").DropDownItems));
+            Assert.Equal(new[] { "Settings" }, Texts(Menu("editToolStripMenuItem").DropDownItems));
+            Assert.Equal(new[] { "Connection", "KNX IP Device", "KNX IP Router", "KNXnet Router", "Switch", "10", "Simulate", "Analyze" },
+                Texts(Toolbar.Items));
+            Assert.Contains(ws, main.Controls.Cast<Control>());
+            Assert.Same(settings.StandardD, ws.AllDevices.StandardD);
+            Assert.Same(settings.StandardR, ws.PropertyWindow.StandardR);
+        }
+
+        [Fact]
+        public void TheEndTimeBoxTakesDigitsOnlyAndFollowsTheSettings()
+        {
+            ToolStripItem box = Toolbar.Items["toolStripTextBox1"];
+            settings.SimulationEndTime = "42";
+            Assert.Equal("42", box.Text);
+            box.Text = "30";
+            Assert.Equal("30", settings.SimulationEndTime);
+
+            Assert.False((bool)Raise(box, "ProcessDialogKey", Keys.D7));
+            Assert.False((bool)Raise(box, "ProcessDialogKey", Keys.Back));
+            Assert.True((bool)Raise(box, "ProcessDialogKey", Keys.A));
+            Assert.True((bool)Raise(box, "ProcessDialogKey", Keys.NumPad7));
+            KeyPressEventArgs letter = new KeyPressEventArgs('a'), digit = new KeyPressEventArgs('5');
+            Raise(box, "OnKeyPress", letter);
+            Raise(box, "OnKeyPress", digit);
+            Assert.True(letter.Handled);
+            Assert.False(digit.Handled);
+        }
+
+        [Fact]
+        public void SaveProjectWritesTheFourFilesAndKeepsAnExistingRoutingFile()
+        {
+            string folder = NewProject();
+            Toolbar.Items["toolStripTextBox1"].Text = "25";
+            File.WriteAllText(Path.Combine(folder, "mchost1.mrt"), "# kept");
+
+            Menu("fileToolStripMenuItem").DropDownItems["saveToolStripMenuItem"].PerformClick();
+
+            Assert.Contains("network net1: KNXTest", File.ReadAllText(Path.Combine(folder, "net1.ned")));
+            Assert.Contains("<knxnetrouter id=\"1\"", File.ReadAllText(Path.Combine(folder, "net1.xml")));
+            string ini = File.ReadAllText(Path.Combine(folder, "omnetpp.ini"));
+            Assert.Contains("network = net1", ini);
+            Assert.Contains("sim-time-limit = 25s", ini);
+            Assert.Equal("# kept", File.ReadAllText(Path.Combine(folder, "mchost1.mrt")));
+
+            File.Delete(Path.Combine(folder, "mchost1.mrt"));
+            Menu("fileToolStripMenuItem").DropDownItems["saveToolStripMenuItem"].PerformClick();
+            Assert.Contains("routeend.", File.ReadAllText(Path.Combine(folder, "mchost1.mrt")));
+        }
+
+        [Fact]
+        public void SimulateSavesFirstAndStartsTheSimulatorInTheProjectFolder()
+        {
+            string stubs = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(stubs, "stubs")))
+                stubs = Path.GetDirectoryName(stubs.TrimEnd(Path.DirectorySeparatorChar));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            string folder = NewProject();
+
+            Toolbar.Items["toolStripButtonRun"].PerformClick();
+
+            Assert.True(File.Exists(Path.Combine(folder, "omnetpp.ini")));
+            Process simulator = (Process)typeof(MainWindow).GetField("Inet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            Assert.Equal(folder, simulator.StartInfo.WorkingDirectory);
+            Assert.True(simulator.WaitForExit(10000));
+        }
+
+        [Fact]
+        public void MinimisingTakesThePropertyWindowAlongAndClosingSavesTheSettings()
+        {
+            string saved = File.ReadAllText(SettingsFile);
+            try
+            {
+                Pick("AddKNXIPDeviceButton");
+                Assert.True(ws.PropertyWindow.Visible);
+                main.WindowState = FormWindowState.Minimized;
+                Raise(main, "OnResize", EventArgs.Empty);
+                Assert.False(ws.PropertyWindow.Visible);
+                main.WindowState = FormWindowState.Normal;
+                Raise(main, "OnResize", EventArgs.Empty);
+                Assert.True(ws.PropertyWindow.Visible);
+
+                main.Show();
+                settings.SimulationEndTime = "77";
+                main.Close();
+                Assert.Contains("<simulationTimeEnd>77</simulationTimeEnd>", File.ReadAllText(SettingsFile));
+            }
+            finally
+            {
+                File.WriteAllText(SettingsFile, saved);
+            }
+        }
+    }
+}
