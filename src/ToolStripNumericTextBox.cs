@@ -32,7 +32,7 @@ namespace SimulationSetup
         }
 
         /// <summary>
-        ///     Mono hands typed characters to KeyPress only, so they go through the same key check
+        ///     Mono hands typed characters to KeyPress only, so they go through the same key check.
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {

@@ -69,7 +69,7 @@ namespace SimulationSetup
                 foreach (string line in addresses.Lines)
                 {
                     if (line.Trim().Length > 0)
-                        result.Add(line.Trim());
+                        result.Add(line);
                 }
                 return result;
             }

@@ -152,6 +152,8 @@ namespace SimulationSetup.Tests
             xml.Close();
             using (StreamWriter w = new StreamWriter(folder + "\\omnetpp.ini"))
                 list.writeToINI(w, "25", project);
+            using (StreamWriter w = new StreamWriter(folder + "\\mchost1.mrt"))
+                list.writeToMRT(w);
 
             DevicesList back = NewList();
             back.readNED(folder + "\\net1.ned");

@@ -52,6 +52,9 @@ namespace SimulationSetup.Tests
             Assert.Equal(ws.AllDevices, Grid.SelectedObjects);
             SetInGrid("BufferSize", 42);
             Assert.All(ws.AllDevices, d => Assert.Equal(42, ((KNXDevice)d).BufferSize));
+
+            Key(Keys.Escape);
+            Assert.Empty(Grid.SelectedObjects);
         }
 
         [Fact]
@@ -85,7 +88,7 @@ namespace SimulationSetup.Tests
             UITypeEditor editor = (UITypeEditor)table.GetEditor(typeof(UITypeEditor));
             Assert.Equal(UITypeEditorEditStyle.Modal, editor.GetEditStyle(null));
 
-            table.SetValue(router, editor.EditValue(null, new EditorAnswer(DialogResult.OK, "1/1/5", "", " 1/2/3 "), table.GetValue(router)));
+            table.SetValue(router, editor.EditValue(null, new EditorAnswer(DialogResult.OK, "1/1/5", "", "  ", "1/2/3"), table.GetValue(router)));
             Assert.Equal(new[] { "1/1/5", "1/2/3" }, router.GroupAddressTable2);
 
             table.SetValue(router, editor.EditValue(null, new EditorAnswer(DialogResult.Cancel, "9/9/9"), table.GetValue(router)));
