@@ -356,8 +356,8 @@ namespace SimulationSetup
             for (int i = 0; i < this.Count; i++)
                 this[i].Selected = false;
 
-            SelectionSetCount = 0;
             SelectedDevices.Clear();
+            SelectionSetCount = 0;
             DeviceIndexBufferList.Clear();
 
             if (this.Count == 0)

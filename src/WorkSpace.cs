@@ -185,9 +185,8 @@ namespace SimulationSetup
 
         private void AllDevices_SelectionSetChanged(object sender, SelectionSetChangedEventArgs e)
         {
-            // ClearSelectionSet raises the event before it empties the list, with a count of 0.
             if (PropertyWindow != null)
-                PropertyWindow.SetSelectedObjects(e.SelectionSetCount == 0 ? new object[0] : AllDevices.GetSelectedDevices.ToArray());
+                PropertyWindow.SetSelectedObjects(AllDevices.GetSelectedDevices.ToArray());
         }
         #endregion
 
