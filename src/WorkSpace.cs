@@ -217,6 +217,9 @@ namespace SimulationSetup
             }
             else
             {
+                // A plain band starts a new selection, so it takes the devices selected before.
+                if ((ModifierKeys & (Keys.Shift | Keys.Control)) == 0 && AllDevices.IsDevice(e.X, e.Y) == -1)
+                    AllDevices.ClearSelectionSet();
                 // -1: nothing hit, so dragging draws a band; else dragging moves devices.
                 pressIndex = AllDevices.SelectDevices(e.Location, 0, 0);
                 selecting = true;

@@ -79,7 +79,9 @@ namespace SimulationSetup.Tests
             Device c = Place("AddSwitchButton", 400, 300);
             Connect(new Point(200, 100), new Point(400, 300));
 
-            Drag(50, 50, 250, 150);
+            Click(100, 100);
+            Assert.Equal(new[] { a }, ws.AllDevices.GetSelectedDevices);
+            Drag(50, 50, 250, 150);   // a plain band takes a, selected before it, too
             Assert.Equal(new[] { a, b }, ws.AllDevices.GetSelectedDevices);
 
             Click(100, 100);

@@ -11,7 +11,7 @@ using MainWindow = SimulationSetup.SimulationSetup;
 namespace SimulationSetup.Tests
 {
     /// <summary>
-    /// Jobs 1, 11, 13, 14 and 16: the main window, its menus and its toolbar.
+    /// Jobs 1, 10, 11, 13, 14, 15 and 16: the main window, its menus and its toolbar.
     /// </summary>
     public class MainWindowTests : CanvasTest
     {
@@ -72,6 +72,49 @@ namespace SimulationSetup.Tests
             Raise(box, "OnKeyPress", digit);
             Assert.True(letter.Handled);
             Assert.False(digit.Handled);
+        }
+
+        [Fact]
+        public void NewProjectOpensTheSettingsOnTheProjectTab()
+        {
+            int shownTab = -1;
+            settings.Shown += (sender, e) =>
+            {
+                shownTab = settings.tabControl1.SelectedIndex;
+                settings.Close();
+            };
+
+            Menu("fileToolStripMenuItem").DropDownItems["openToolStripMenuItem"].PerformClick();
+
+            Assert.Equal(1, shownTab);
+        }
+
+        [Fact]
+        public void AnalyzeOpensTheProjectsVectorFileInTheViewerAndSkipsAnEmptyOne()
+        {
+            string viewer = NewFolder(), output = Path.Combine(viewer, "started");
+            File.WriteAllText(Path.Combine(viewer, "plove.exe"), "#!/bin/sh\necho \"$(pwd) $1\" >> " + output + "\n");
+            Process.Start("chmod", "+x " + Path.Combine(viewer, "plove.exe")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", viewer + Path.PathSeparator + path);
+            try
+            {
+                string folder = settings.ProjectFolder = NewFolder();
+                settings.ProjectName = "net1";
+                File.WriteAllText(Path.Combine(folder, "omnetpp.vec"), "");
+                Toolbar.Items["toolStripButtonAnalyse"].PerformClick();
+
+                File.WriteAllText(Path.Combine(folder, "omnetpp.vec"), "vector 0 net1.host1 delay\n0\t1.5\t2\n");
+                Toolbar.Items["toolStripButtonAnalyse"].PerformClick();
+
+                for (int wait = 0; wait < 100 && !File.Exists(output); wait++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Equal(new[] { folder + " omnetpp.vec" }, File.ReadAllLines(output));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
         }
 
         [Fact]
