@@ -107,7 +107,7 @@ namespace SimulationSetup.Tests
                 File.WriteAllText(Path.Combine(folder, "omnetpp.vec"), "vector 0 net1.host1 delay\n0\t1.5\t2\n");
                 Toolbar.Items["toolStripButtonAnalyse"].PerformClick();
 
-                for (int wait = 0; wait < 100 && !File.Exists(output); wait++)
+                for (int wait = 0; wait < 100 && !(File.Exists(output) && new FileInfo(output).Length > 0); wait++)
                     System.Threading.Thread.Sleep(100);
                 Assert.Equal(new[] { folder + " omnetpp.vec" }, File.ReadAllLines(output));
             }
