@@ -609,7 +609,7 @@ namespace SimulationSetup
             xn.AppendChild(ele_new);
 
             ele_new = doc.CreateElement("knxNetProcessingTime");
-            txt_new = doc.CreateTextNode(_knxnetprocessingtime.ToString());
+            txt_new = doc.CreateTextNode(XmlConvert.ToString(_knxnetprocessingtime));
             ele_new.AppendChild(txt_new);
             xn.AppendChild(ele_new);
 
@@ -627,8 +627,7 @@ namespace SimulationSetup
             // directly.
             _knxbuffersize = (uint)Math.Abs(XmlConvert.ToInt32(xn.SelectSingleNode("knxBufferSize").InnerText));
             _workloadofknxnet = (uint)Math.Abs(XmlConvert.ToInt32(xn.SelectSingleNode("workloadOfKnxNet").InnerText));
-            // XmlConvert reads and writes invariant-culture text, but ToString on the write side
-            // follows the current culture, so a decimal comma may fail to parse here.
+            // XmlConvert reads the invariant-culture text that WriteToXML writes.
             _knxnetprocessingtime = (float)XmlConvert.ToDouble(xn.SelectSingleNode("knxNetProcessingTime").InnerText);
             _passthroughprobability = (uint)Math.Abs(XmlConvert.ToInt32(xn.SelectSingleNode("passThroughProbability").InnerText));
         }
@@ -788,6 +787,7 @@ namespace SimulationSetup
                 }
                 connectedToList.Add(idg);
               
+                isConnected = true;
                 if (connectedToList.Count == 255)
                 {
                     fullyConnected = false;

@@ -167,8 +167,7 @@ namespace SimulationSetup
         {
             System.Drawing.Graphics graphicsHandle = System.Drawing.Graphics.FromImage(b);
 
-            graphicsHandle.DrawString(this.id.ToString(), new Font(FontFamily.GenericSerif, 
-                11, FontStyle.Regular), Brushes.Black, 5, (Height / 2));
+            graphicsHandle.DrawString(this.id.ToString(), myFont, Brushes.Black, 5, (Height / 2));
             graphicsHandle.Dispose();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -478,7 +479,7 @@ namespace SimulationSetup
                 if (!SelectedDevices.Contains(this[item]))
                     SelectedDevices.Add(this[item]);
             }
-            SelectionSetCount += DeviceIndexBufferList.Count;
+            SelectionSetCount = SelectedDevices.Count;
 
             foreach (Connection item in TempConnectionBufferList)
             {
@@ -1230,17 +1231,17 @@ namespace SimulationSetup
                 {
 
                     if (!getValue(KNXList[i]).Equals(mostCommon.Value))
-                        w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + getValue(KNXList[i]) + unit + ";");
+                        w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                 }
                 // The wildcard default comes after the device-specific lines, so the specific
                 // entries come first in the file.
-                w.WriteLine("**.knxnetrouter**.knxSide2." + PropertyOutput + "=" + mostCommon.Value.ToString() + unit + ";\n");
+                w.WriteLine("**.knxnetrouter**.knxSide2." + PropertyOutput + "=" + Convert.ToString(mostCommon.Value, CultureInfo.InvariantCulture) + unit + ";\n");
             }
             else
             {
                 for (int i = 0; i < KNXList.Count; i++)
                 {
-                    w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + getValue(KNXList[i]).ToString() + unit + ";");
+                    w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                 }
             }
         }
@@ -1263,16 +1264,16 @@ namespace SimulationSetup
                 {
 
                     if (!getValue(KNXList[i]).Equals(mostCommon.Value))
-                        w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + getValue(KNXList[i]) + ";");
+                        w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + ";");
                 }
-                w.WriteLine("**.device_**.knxSide2." + PropertyOutput +"="+mostCommon.Value.ToString()+";\n");
+                w.WriteLine("**.device_**.knxSide2." + PropertyOutput +"="+Convert.ToString(mostCommon.Value, CultureInfo.InvariantCulture)+";\n");
 
             }
             else
             {
                 for (int i = 0; i < KNXList.Count; i++)
                 {
-                    w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + getValue(KNXList[i]).ToString() + ";");
+                    w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".knxSide2." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + ";");
                 }
             }
         }
@@ -1297,16 +1298,16 @@ namespace SimulationSetup
                     if (!getValue(KNXList[i]).Equals(mostCommon.Value))
                     {
                         if (KNXList[i] is KNXIPDevice)
-                            w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]) + unit + ";");
+                            w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                         else if (KNXList[i] is KNXIPRouter)
-                            w.WriteLine("**.router_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]) + unit + ";");
+                            w.WriteLine("**.router_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                         else
-                            w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]) + unit + ";");
+                            w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                     }
                 }
                 // The default uses "**.knxIpFlow." with no type prefix, so it covers every device
                 // kind at once.
-                w.WriteLine("**.knxIpFlow." + PropertyOutput + "=" + mostCommon.Value.ToString() + unit + ";\n");
+                w.WriteLine("**.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(mostCommon.Value, CultureInfo.InvariantCulture) + unit + ";\n");
 
             }
             else
@@ -1314,11 +1315,11 @@ namespace SimulationSetup
                 for (int i = 0; i < KNXList.Count; i++)
                 {
                     if (KNXList[i] is KNXIPDevice)
-                        w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]).ToString() + unit + ";");
+                        w.WriteLine("**.device_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                     else if (KNXList[i] is KNXIPRouter)
-                        w.WriteLine("**.router_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]).ToString() + unit + ";");
+                        w.WriteLine("**.router_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                     else
-                        w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + getValue(KNXList[i]).ToString() + unit + ";");
+                        w.WriteLine("**.knxnetrouter_" + KNXList[i]._tempID.ToString() + ".*.knxIpFlow." + PropertyOutput + "=" + Convert.ToString(getValue(KNXList[i]), CultureInfo.InvariantCulture) + unit + ";");
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Drawing;
 using System.Xml;
 
@@ -440,9 +441,8 @@ namespace SimulationSetup
             // If there is no '=', LastIndexOf returns -1 and the whole string is used.
             string res = s.Substring(s.LastIndexOf('=') + 1).Trim();
             string tmp = res.Substring(0, res.LastIndexOfAny(numbers) + 1);
-            // Uses the current culture, so a decimal point may be read differently on systems that
-            // use a decimal comma.
-            return Convert.ToDouble(tmp); 
+            // INI values use a decimal point, whatever the system's culture.
+            return Convert.ToDouble(tmp, CultureInfo.InvariantCulture); 
         }
     }
 }

@@ -142,7 +142,8 @@ namespace SimulationSetup
 
         protected virtual void OnSimulationEndTimeChanged(SimulationEndTimeChangedEventArgs e)
         {
-            SimulationEndTimeChanged(this, e);
+            if (SimulationEndTimeChanged != null)
+                SimulationEndTimeChanged(this, e);
         }
 
         private void checkBoxNED_CheckedChanged(object sender, EventArgs e)
@@ -364,6 +365,7 @@ namespace SimulationSetup
             else
             {
                 path = Application.StartupPath + "\\bin" + ";" + Application.StartupPath + "\\RESOURCES\\bin";
+                change = true;
             }
             // OMNETPP_BITMAP_PATH
             if (Environment.GetEnvironmentVariable("OMNETPP_BITMAP_PATH") != null)

@@ -73,10 +73,10 @@ namespace SimulationSetup
             // showing the same value.
             settingsForm = new SettingsForm();
             settingsForm.SimulationEndTimeChanged += new SimulationEndTimeChangedEventHandler(this.settingsForm_SimulationEndTimeChanged);
-            UpdateValues();
             settingsForm.ReadSettings();
-            // ReadSettings has to run before these copies so that the property window and the
-            // device list get the loaded defaults.
+            UpdateValues();
+            // ReadSettings has to run before these copies so that the property window, the device
+            // list and the cached save flags get the loaded settings.
             PropertyWindow.StandardD = settingsForm.StandardD;
             PropertyWindow.StandardR = settingsForm.StandardR;
             PropertyWindow.StandardN = settingsForm.StandardN;
@@ -247,6 +247,7 @@ namespace SimulationSetup
                 //Open selection box
                 settingsForm.tabControl1.SelectedIndex = 1;
                 settingsForm.ShowDialog();
+                UpdateValues();
             }
             if (settingsForm.ProjectIsSet)
             {
@@ -260,7 +261,7 @@ namespace SimulationSetup
 
                 // savetoNED is the copy taken by UpdateValues, so a NED file is written only when
                 // both flags are true.
-                if (settingsForm.SaveToNED)
+                if (settingsForm.SaveToNED && savetoNED)
                 {
                     //Save ned File
                     FileStream fs = new FileStream(outputPathNED, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
@@ -370,7 +371,7 @@ namespace SimulationSetup
             savetoXML = settingsForm.SaveToXML;
             savetoNED = settingsForm.SaveToNED;
             savetoINI = settingsForm.SaveToINI;
-            projectName = settingsForm.ProductName;
+            projectName = settingsForm.ProjectName;
         }
         #endregion
         #region New
@@ -379,7 +380,7 @@ namespace SimulationSetup
             //Open selection box
             settingsForm.tabControl1.SelectedIndex = 1;
             settingsForm.ShowDialog();
-            
+            UpdateValues();
         }
         #endregion
 
@@ -417,7 +418,7 @@ namespace SimulationSetup
                 // start the process
                 try
                 {
-                    Inet.StartInfo.Arguments = "$*";
+                    Inet.StartInfo.Arguments = "";
                     Inet.Start();
                 }
                 catch

@@ -16,6 +16,7 @@ namespace SimulationSetup
         {
             // Only allow digits
             if (((int)keyData >= 48 && (int)keyData <= 57) || 
+                (keyData >= Keys.NumPad0 && keyData <= Keys.NumPad9) ||
                 keyData == Keys.Delete || 
                 keyData == Keys.Back ||
                 keyData == (Keys.C | Keys.Control) || 
@@ -23,20 +24,21 @@ namespace SimulationSetup
                 keyData == (Keys.A | Keys.Control))
             {
                 // Returning false lets the key go on to the text box: digits 0 to 9 on the main
-                // row (key codes 48 to 57), Delete, Backspace, and Ctrl+C, Ctrl+V and Ctrl+A.
+                // row (key codes 48 to 57) and on the keypad, Delete, Backspace, and Ctrl+C, Ctrl+V
+                // and Ctrl+A.
                 return false;
             }
-            // Returning true marks every other key as handled, so it never reaches the text box;
-            // keypad digits are dropped too.
+            // Returning true marks every other key as handled, so it never reaches the text box.
             return true;
         }
 
         /// <summary>
         ///     Mono hands typed characters to KeyPress only, so they go through the same key check.
+        ///     '`' has the key code of keypad 0, so it is refused here.
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            e.Handled = ProcessDialogKey((Keys)char.ToUpper(e.KeyChar));
+            e.Handled = e.KeyChar == '`' || ProcessDialogKey((Keys)char.ToUpper(e.KeyChar));
             base.OnKeyPress(e);
         }
     }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -137,49 +139,62 @@ namespace SimulationSetup.Tests
             netRouter.KNXnetProcessingTime = 25.5f;
             netRouter.PromiscuousMode = false;
 
-            // Written as SaveFiles writes the project, read as openProject reads it.
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            SettingsForm project = new SettingsForm();
-            project.ProjectName = "net1";
-            project.ProjectFolder = folder;
-            Assert.True(list.checkConnectivity());
-            using (StreamWriter w = new StreamWriter(folder + "\\net1.ned"))
-                list.writeToNED(w, project);
-            XmlTextWriter xml = new XmlTextWriter(folder + "\\net1.xml", Encoding.Default);
-            xml.WriteStartDocument();
-            list.writeToXML(xml);
-            xml.Close();
-            using (StreamWriter w = new StreamWriter(folder + "\\omnetpp.ini"))
-                list.writeToINI(w, "25", project);
-            using (StreamWriter w = new StreamWriter(folder + "\\mchost1.mrt"))
-                list.writeToMRT(w);
+            // Written as SaveFiles writes the project, read as openProject reads it, on a system
+            // that writes numbers with a decimal comma.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                Directory.CreateDirectory(folder);
+                SettingsForm project = new SettingsForm();
+                project.ProjectName = "net1";
+                project.ProjectFolder = folder;
+                Assert.True(list.checkConnectivity());
+                using (StreamWriter w = new StreamWriter(folder + "\\net1.ned"))
+                    list.writeToNED(w, project);
+                XmlTextWriter xml = new XmlTextWriter(folder + "\\net1.xml", Encoding.Default);
+                xml.WriteStartDocument();
+                list.writeToXML(xml);
+                xml.Close();
+                using (StreamWriter w = new StreamWriter(folder + "\\omnetpp.ini"))
+                    list.writeToINI(w, "25", project);
+                using (StreamWriter w = new StreamWriter(folder + "\\mchost1.mrt"))
+                    list.writeToMRT(w);
 
-            DevicesList back = NewList();
-            back.readNED(folder + "\\net1.ned");
-            back.readXML(folder + "\\net1.xml");
-            back.readINI(folder + "\\omnetpp.ini");
+                DevicesList back = NewList();
+                back.readNED(folder + "\\net1.ned");
+                back.readXML(folder + "\\net1.xml");
+                back.readINI(folder + "\\omnetpp.ini");
+                string ini = File.ReadAllText(folder + "\\omnetpp.ini");
+                Assert.Contains(".t_processingFlow=12.5ms;", ini);
+                Assert.Contains(".knxnetprocessingtime=25.5ms;", ini);
 
-            Func<Device, string> name = d => d.GetType().Name + "@" + d.Position;
-            Func<DevicesList, string[]> shape = l => l.Select(d => name(d) + " " + string.Join(",",
-                d.ConnectedToList.Select(c => name(c.GetPairedDevice(d))).OrderBy(x => x))).OrderBy(x => x).ToArray();
-            Assert.Equal(shape(list), shape(back));
+                Func<Device, string> name = d => d.GetType().Name + "@" + d.Position;
+                Func<DevicesList, string[]> shape = l => l.Select(d => name(d) + " " + string.Join(",",
+                    d.ConnectedToList.Select(c => name(c.GetPairedDevice(d))).OrderBy(x => x))).OrderBy(x => x).ToArray();
+                Assert.Equal(shape(list), shape(back));
 
-            KNXIPDevice backA = back.OfType<KNXIPDevice>().Single(d => d.Position == deviceA.Position);
-            KNXIPDevice backB = back.OfType<KNXIPDevice>().Single(d => d != backA);
-            KNXIPRouter backRouter = back.OfType<KNXIPRouter>().Single();
-            KNXIPnetRouter backNetRouter = back.OfType<KNXIPnetRouter>().Single();
-            Assert.EndsWith(".out1++", backRouter.ToStringNEDout(backA.ConnectedToList[0]));
-            Assert.Equal(new[] { "1/1/1", "1/1/2" }, backA.GroupAddressTable);
-            Assert.Empty(backB.GroupAddressTable);
-            Assert.Equal(new[] { "1/1/1", "1/2/1" }, backRouter.GroupAddressTable.OrderBy(x => x));
-            Assert.Equal(new[] { "1/2/1", "1/3/1" }, backRouter.GroupAddressTable2.OrderBy(x => x));
-            Assert.Equal(new[] { "1/3/1" }, backNetRouter.GroupAddressTable);
+                KNXIPDevice backA = back.OfType<KNXIPDevice>().Single(d => d.Position == deviceA.Position);
+                KNXIPDevice backB = back.OfType<KNXIPDevice>().Single(d => d != backA);
+                KNXIPRouter backRouter = back.OfType<KNXIPRouter>().Single();
+                KNXIPnetRouter backNetRouter = back.OfType<KNXIPnetRouter>().Single();
+                Assert.EndsWith(".out1++", backRouter.ToStringNEDout(backA.ConnectedToList[0]));
+                Assert.Equal(new[] { "1/1/1", "1/1/2" }, backA.GroupAddressTable);
+                Assert.Empty(backB.GroupAddressTable);
+                Assert.Equal(new[] { "1/1/1", "1/2/1" }, backRouter.GroupAddressTable.OrderBy(x => x));
+                Assert.Equal(new[] { "1/2/1", "1/3/1" }, backRouter.GroupAddressTable2.OrderBy(x => x));
+                Assert.Equal(new[] { "1/3/1" }, backNetRouter.GroupAddressTable);
 
-            Assert.Equal(new object[] { 20, 12.5f, 70u, false }, new object[] { backA.BufferSize, backA.ProcessingTime, backA.PackagesPerTime, backA.MessageDistribution });
-            Assert.Equal(new object[] { 10, 10f, 50u, true }, new object[] { backB.BufferSize, backB.ProcessingTime, backB.PackagesPerTime, backB.MessageDistribution });
-            Assert.Equal(6, backRouter.HighWatermark);
-            Assert.Equal(new object[] { 15u, 25.5f, false }, new object[] { backNetRouter.TPBufferSize, backNetRouter.KNXnetProcessingTime, backNetRouter.PromiscuousMode });
+                Assert.Equal(new object[] { 20, 12.5f, 70u, false }, new object[] { backA.BufferSize, backA.ProcessingTime, backA.PackagesPerTime, backA.MessageDistribution });
+                Assert.Equal(new object[] { 10, 10f, 50u, true }, new object[] { backB.BufferSize, backB.ProcessingTime, backB.PackagesPerTime, backB.MessageDistribution });
+                Assert.Equal(6, backRouter.HighWatermark);
+                Assert.Equal(new object[] { 15u, 25.5f, false }, new object[] { backNetRouter.TPBufferSize, backNetRouter.KNXnetProcessingTime, backNetRouter.PromiscuousMode });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

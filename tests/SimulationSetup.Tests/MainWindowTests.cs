@@ -66,7 +66,7 @@ namespace SimulationSetup.Tests
             Assert.False((bool)Raise(box, "ProcessDialogKey", Keys.D7));
             Assert.False((bool)Raise(box, "ProcessDialogKey", Keys.Back));
             Assert.True((bool)Raise(box, "ProcessDialogKey", Keys.A));
-            Assert.True((bool)Raise(box, "ProcessDialogKey", Keys.NumPad7));
+            Assert.False((bool)Raise(box, "ProcessDialogKey", Keys.NumPad7));
             KeyPressEventArgs letter = new KeyPressEventArgs('a'), digit = new KeyPressEventArgs('5');
             Raise(box, "OnKeyPress", letter);
             Raise(box, "OnKeyPress", digit);
@@ -123,6 +123,15 @@ namespace SimulationSetup.Tests
             string folder = NewProject();
             Toolbar.Items["toolStripTextBox1"].Text = "25";
             File.WriteAllText(Path.Combine(folder, "mchost1.mrt"), "# kept");
+            // NED was off when the settings were last closed and is turned on in File > New Project.
+            settings.SaveToNED = false;
+            main.UpdateValues();
+            settings.Shown += (sender, e) =>
+            {
+                settings.SaveToNED = true;
+                settings.Close();
+            };
+            Menu("fileToolStripMenuItem").DropDownItems["openToolStripMenuItem"].PerformClick();
 
             Menu("fileToolStripMenuItem").DropDownItems["saveToolStripMenuItem"].PerformClick();
 
@@ -152,6 +161,7 @@ namespace SimulationSetup.Tests
             Assert.True(File.Exists(Path.Combine(folder, "omnetpp.ini")));
             Process simulator = (Process)typeof(MainWindow).GetField("Inet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
             Assert.Equal(folder, simulator.StartInfo.WorkingDirectory);
+            Assert.Equal("", simulator.StartInfo.Arguments);
             Assert.True(simulator.WaitForExit(10000));
         }
 

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Xml;
@@ -61,6 +63,7 @@ namespace SimulationSetup.Tests
         public void TheTemplateEditedInTheGridIsUsedForTheNextDeviceAndSaved()
         {
             string saved = File.ReadAllText(SettingsFile);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             try
             {
                 Pick("AddKNXIPRouterButton");
@@ -69,13 +72,20 @@ namespace SimulationSetup.Tests
                 Click(100, 100);
                 Assert.Equal(3, ((KNXIPRouter)ws.AllDevices[0]).HighWatermark);
 
+                // Saved on a system that writes numbers with a decimal comma, read as at start.
+                ws.PropertyWindow.StandardN.KNXnetProcessingTime = 20.5f;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
                 settings.SaveSettings();
                 XmlDocument doc = new XmlDocument();
                 doc.Load(SettingsFile);
                 Assert.Equal("3", doc.SelectSingleNode("/settings/knxSettings/knxIpRouter/highWatermark").InnerText);
+                KNXIPnetRouter template = new KNXIPnetRouter();
+                template.ReadFromXML(doc.SelectSingleNode("/settings/knxSettings/knxNetIpRouter"));
+                Assert.Equal(20.5f, template.KNXnetProcessingTime);
             }
             finally
             {
+                Thread.CurrentThread.CurrentCulture = culture;
                 File.WriteAllText(SettingsFile, saved);
             }
         }

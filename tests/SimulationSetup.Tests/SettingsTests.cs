@@ -13,6 +13,7 @@ namespace SimulationSetup.Tests
         {
             using (SettingsForm form = new SettingsForm())
             {
+                form.SimulationEndTime = "20";
                 form.Show();
                 Control warning = form.Controls.Find("label1", true)[0];
                 TextBox name = (TextBox)form.Controls.Find("textBox1", true)[0];
