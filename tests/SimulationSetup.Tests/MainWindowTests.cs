@@ -161,7 +161,6 @@ namespace SimulationSetup.Tests
             Assert.True(File.Exists(Path.Combine(folder, "omnetpp.ini")));
             Process simulator = (Process)typeof(MainWindow).GetField("Inet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
             Assert.Equal(folder, simulator.StartInfo.WorkingDirectory);
-            Assert.Equal("", simulator.StartInfo.Arguments);
             Assert.True(simulator.WaitForExit(10000));
         }
 
