@@ -1219,9 +1219,9 @@ namespace SimulationSetup
         /// </summary>
         public static void writeProp<T>(List<KNXIPnetRouter> KNXList, Func<KNXIPnetRouter, T> getValue, StreamWriter w, string PropertyOutput, string unit)
         {
-            h<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
+            ValueCount<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
                        .GroupBy(value => value)
-                       .Select(grp => new h<T, int>(grp.Key, grp.Count()))
+                       .Select(grp => new ValueCount<T, int>(grp.Key, grp.Count()))
                        orderby t.Count descending
                        select t).First();
             
@@ -1252,9 +1252,9 @@ namespace SimulationSetup
         /// </summary>
         public static void writeProp<T>(List<KNXIPDevice> KNXList, Func<KNXIPDevice, T> getValue, StreamWriter w, string PropertyOutput, string unit)
         {
-            h<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
+            ValueCount<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
                        .GroupBy(value => value)
-                       .Select(grp => new h<T, int>(grp.Key, grp.Count()))
+                       .Select(grp => new ValueCount<T, int>(grp.Key, grp.Count()))
                        orderby t.Count descending
                        select t).First();
 
@@ -1285,9 +1285,9 @@ namespace SimulationSetup
         /// </summary>
         public static void writeProp<T>(List<KNXDevice> KNXList, Func<KNXDevice, T> getValue, StreamWriter w, string PropertyOutput, string unit)
         {
-            h<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
+            ValueCount<T, int> mostCommon = (from t in KNXList.Select(device => getValue(device))
                        .GroupBy(value => value)
-                       .Select(grp => new h<T, int>(grp.Key, grp.Count()))
+                       .Select(grp => new ValueCount<T, int>(grp.Key, grp.Count()))
                        orderby t.Count descending
                        select t).First();
                        

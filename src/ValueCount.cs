@@ -3,12 +3,12 @@ namespace SimulationSetup
     /// <summary>
     /// A value with the number of times it occurs; writeProp picks the most common one.
     /// </summary>
-    public class h<TValue, TCount>
+    public class ValueCount<TValue, TCount>
     {
         private TValue _value;
         private TCount _count;
 
-        public h(TValue _value, TCount _count)
+        public ValueCount(TValue _value, TCount _count)
         {
             this._value = _value;
             this._count = _count;
