@@ -113,7 +113,7 @@ namespace SimulationSetup
         /// </summary>
         public void AddDevice(Bitmap pic, int x, int y, int type, uint numberOfDevices)
         {
-            if (type == 1)
+            if (type == Device.Type_KNXIPdevice)
             {
                 KNXIPDevice deviceToAdd = new KNXIPDevice(new Point(x, y));
                 deviceToAdd.Equalize(StandardD);
@@ -125,7 +125,7 @@ namespace SimulationSetup
                 deviceToAdd.GroupAddressTable.AddRange(StandardD.GroupAddressTable);
                 this.Add(deviceToAdd);
             }
-            else if (type == 2)
+            else if (type == Device.Type_KNXIPRouter)
             {
                 KNXIPRouter deviceToAdd = new KNXIPRouter(new Point(x, y));
                 deviceToAdd.Equalize(StandardR);
@@ -137,7 +137,7 @@ namespace SimulationSetup
                 deviceToAdd.GroupAddressTable2.AddRange(StandardR.GroupAddressTable2);
                 this.Add(deviceToAdd);
             }
-            else if (type == 3)
+            else if (type == Device.Type_KNXIPnetRouter)
             {
                 KNXIPnetRouter deviceToAdd = new KNXIPnetRouter(new Point(x, y));
                 deviceToAdd.Equalize(StandardN);
@@ -147,7 +147,7 @@ namespace SimulationSetup
                 deviceToAdd.GroupAddressTable.AddRange(StandardN.GroupAddressTable);
                 this.Add(deviceToAdd);
             }
-            else if (type == 4)
+            else if (type == Device.Type_SWITCH)
             {
                 Switch deviceToAdd = new Switch(new Point(x, y));
                 this.Add(deviceToAdd);
@@ -1349,7 +1349,7 @@ namespace SimulationSetup
                             String s1 = work.Substring("knxnetrouter_".Length);
                             String s2 = s1.Substring(0, s1.IndexOf(':'));
                             id = Convert.ToInt32(s2);
-                            Type = 3;
+                            Type = Device.Type_KNXIPnetRouter;
                         }
                         else if (work.StartsWith("device_"))
                         {
@@ -1357,21 +1357,21 @@ namespace SimulationSetup
                             String s1 = work.Substring("device_".Length);
                             String s2 = s1.Substring(0, s1.IndexOf(':'));
                             id = Convert.ToInt32(s2);
-                            Type = 1;
+                            Type = Device.Type_KNXIPdevice;
                         }
                         else if (work.StartsWith("router_"))
                         {
                             String s1 = work.Substring("router_".Length);
                             String s2 = s1.Substring(0, s1.IndexOf(':'));
                             id = Convert.ToInt32(s2);
-                            Type = 2;
+                            Type = Device.Type_KNXIPRouter;
                         }
                         else if (work.StartsWith("switch_"))
                         {
                             String s1 = work.Substring("switch_".Length);
                             String s2 = s1.Substring(0, s1.IndexOf(':'));
                             id = Convert.ToInt32(s2);
-                            Type = 4;
+                            Type = Device.Type_SWITCH;
                         }
                         else if (work.StartsWith("display:") && id != 0)
                         {
@@ -1735,19 +1735,19 @@ namespace SimulationSetup
             if (s1.StartsWith("knxnetrouter_"))
             {
                 tid = findNumber(s1, "knxnetrouter_");
-                Type = 3;
+                Type = Device.Type_KNXIPnetRouter;
                 s2 = s1.Substring("knxnetrouter_".Length);
             }
             else if (s1.StartsWith("router_"))
             {
                 tid = findNumber(s1, "router_");
-                Type = 2;
+                Type = Device.Type_KNXIPRouter;
                 s2 = s1.Substring("router_".Length);
             }
             else if (s1.StartsWith("device_"))
             {
                 tid = findNumber(s1, "device_");
-                Type = 1;
+                Type = Device.Type_KNXIPdevice;
                 s2 = s1.Substring("device_".Length);
             }
 

@@ -41,7 +41,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
 
-            type = 2;
+            type = Type_KNXIPRouter;
         }
 
 
@@ -58,7 +58,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = d.Position;
-            type = 2;
+            type = Type_KNXIPRouter;
         }
 
 
@@ -76,12 +76,12 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = d.Position;
-            type = 2;
+            type = Type_KNXIPRouter;
         }
 
         public KNXIPRouter(Point pos) : base(pos)
         {
-            type = 2;
+            type = Type_KNXIPRouter;
 
             // Called before the size is set, so anything addid2 reads from _width or _height still
             // holds the base constructor's values.
@@ -90,7 +90,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = pos;
-            type = 2;
+            type = Type_KNXIPRouter;
         }
 
         public KNXIPRouter(Bitmap pic, Point pos, int type, Int64 idc)
@@ -111,7 +111,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = pos;
-            this.type = 2;
+            this.type = Type_KNXIPRouter;
         }
 
 

@@ -130,7 +130,7 @@ namespace SimulationSetup
         {
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
-            type = 3;
+            type = Type_KNXIPnetRouter;
         }
 
         public KNXIPnetRouter(KNXIPnetRouter d)
@@ -140,7 +140,7 @@ namespace SimulationSetup
 
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
-            type = 3;
+            type = Type_KNXIPnetRouter;
         }
 
 
@@ -151,19 +151,19 @@ namespace SimulationSetup
 
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
-            type = 3;
+            type = Type_KNXIPnetRouter;
         }
 
         public KNXIPnetRouter(Point pos) : base(pos)
         {
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
-            type = 3;
+            type = Type_KNXIPnetRouter;
 
             addid2();
 
             this.Position = pos;
-            type = 3;
+            type = Type_KNXIPnetRouter;
         }
 
         public KNXIPnetRouter(Bitmap pic, Point pos, int type, Int64 idc, uint numberOfDevices)
@@ -177,7 +177,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = pos;
-            this.type = 3;
+            this.type = Type_KNXIPnetRouter;
         }
 
 

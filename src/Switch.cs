@@ -34,7 +34,7 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = d.Position;
-            type = 4;
+            type = Type_SWITCH;
         }
 
         public Switch(Device d, Int64 idc)
@@ -43,14 +43,14 @@ namespace SimulationSetup
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             Position = d.Position;
-            type = 4;
+            type = Type_SWITCH;
         }
 
         public Switch(Point pos) : base(pos)
         {
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
-            type = 4;
+            type = Type_SWITCH;
 
             addid2();
 
@@ -69,7 +69,7 @@ namespace SimulationSetup
             this._height = OriginalSymbol.Height;
 
             Position = pos;          
-            this.type = 4;
+            this.type = Type_SWITCH;
 
         }
 
