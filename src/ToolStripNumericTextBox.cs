@@ -15,7 +15,7 @@ namespace SimulationSetup
         protected override bool ProcessDialogKey(Keys keyData)
         {
             // Only allow digits
-            if (((int)keyData >= 48 && (int)keyData <= 57) || 
+            if ((keyData >= Keys.D0 && keyData <= Keys.D9) || 
                 (keyData >= Keys.NumPad0 && keyData <= Keys.NumPad9) ||
                 keyData == Keys.Delete || 
                 keyData == Keys.Back ||
@@ -24,8 +24,7 @@ namespace SimulationSetup
                 keyData == (Keys.A | Keys.Control))
             {
                 // Returning false lets the key go on to the text box: digits 0 to 9 on the main
-                // row (key codes 48 to 57) and on the keypad, Delete, Backspace, and Ctrl+C, Ctrl+V
-                // and Ctrl+A.
+                // row and on the keypad, Delete, Backspace, and Ctrl+C, Ctrl+V and Ctrl+A.
                 return false;
             }
             // Returning true marks every other key as handled, so it never reaches the text box.
