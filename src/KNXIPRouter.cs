@@ -21,19 +21,20 @@ namespace SimulationSetup
         /// </summary>
         protected static Bitmap OriginalSymbol = WorkSpace.DrawRouter();
         protected List<string> _routingTable2;
-        private static SolidBrush b = new SolidBrush(Color.Yellow);
+        private static SolidBrush gateMarkBrush = new SolidBrush(Color.Yellow);
         /// <summary>
-        /// Indexed by sGate1 and sGate2, so those fields must stay 0 or 1.
+        /// Indexed by gate1LabelIndex and gate2LabelIndex, so those fields must stay 0 or 1.
         /// </summary>
         private string[] GateLabels = new string[] { " I", "II" };
         private Connection Gate1;
         private Connection Gate2;
         /// <summary>
-        /// sGate1 and sGate2 pick the label drawn for each half; they start as 0 and 1 and are only
-        /// swapped by FlipConnection, so they never go out of the label array's range.
+        /// gate1LabelIndex and gate2LabelIndex pick the label drawn for each half; they start as 0
+        /// and 1 and are only swapped by FlipConnection, so they never go out of the label array's
+        /// range.
         /// </summary>
-        private uint sGate1;
-        private uint sGate2 = 1;
+        private uint gate1LabelIndex;
+        private uint gate2LabelIndex = 1;
 
         public KNXIPRouter()
         {
@@ -274,9 +275,9 @@ namespace SimulationSetup
             Connection c = Gate1;
             Gate1 = Gate2;
             Gate2 = c;
-            uint i = sGate1;
-            sGate1 = sGate2;
-            sGate2 = i;
+            uint i = gate1LabelIndex;
+            gate1LabelIndex = gate2LabelIndex;
+            gate2LabelIndex = i;
         }
 
 
@@ -369,12 +370,12 @@ namespace SimulationSetup
                 g.DrawImageUnscaled(OriginalSymbol, Position);
                 g.DrawString(ID.ToString(), myFont, Brushes.Black, Position.X + 5, Position.Y + OriginalSymbol.Height / 2);
                 g.DrawLine(pencil, Position.X + 2, Position.Y + _height / 2, Position.X + _width - 2, Position.Y + _height / 2);
-                g.DrawString(GateLabels[sGate1], smallFont, Brushes.Yellow, Position.X + 26, Position.Y + OriginalSymbol.Height / 7);
-                g.DrawString(GateLabels[sGate2], smallFont, Brushes.Yellow, Position.X + 26, Position.Y + 2 + OriginalSymbol.Height / 2);
+                g.DrawString(GateLabels[gate1LabelIndex], smallFont, Brushes.Yellow, Position.X + 26, Position.Y + OriginalSymbol.Height / 7);
+                g.DrawString(GateLabels[gate2LabelIndex], smallFont, Brushes.Yellow, Position.X + 26, Position.Y + 2 + OriginalSymbol.Height / 2);
                 // Yellow dots mark occupied gates at a quarter and three quarters of the height,
                 // matching GetConnectionPoint.
-                if (Gate1 != null) g.FillEllipse(b, Position.X + OriginalSymbol.Width / 2 - 2, Position.Y + (OriginalSymbol.Height) / 4f - 2, 4, 4);
-                if (Gate2 != null) g.FillEllipse(b, Position.X + OriginalSymbol.Width / 2 - 2, Position.Y + (3f * (OriginalSymbol.Height)) / 4f - 2, 4, 4);
+                if (Gate1 != null) g.FillEllipse(gateMarkBrush, Position.X + OriginalSymbol.Width / 2 - 2, Position.Y + (OriginalSymbol.Height) / 4f - 2, 4, 4);
+                if (Gate2 != null) g.FillEllipse(gateMarkBrush, Position.X + OriginalSymbol.Width / 2 - 2, Position.Y + (3f * (OriginalSymbol.Height)) / 4f - 2, 4, 4);
             }
 
         }

@@ -197,15 +197,15 @@ namespace SimulationSetup
         public override void Equalize(KNXDevice d)
         {
             base.Equalize(d);
-            // Fails if d is not a KNXIPnetRouter, because help would be null.
-            KNXIPnetRouter help = d as KNXIPnetRouter;
-            _knxbuffersize = help.TPBufferSize;
-            _workloadofknxnet = help.WorkLoadOfKNXnet;
-            _knxnetprocessingtime = help.KNXnetProcessingTime ;
-            _passthroughprobability = help.PassThroughProbability;
+            // Fails if d is not a KNXIPnetRouter, because router would be null.
+            KNXIPnetRouter router = d as KNXIPnetRouter;
+            _knxbuffersize = router.TPBufferSize;
+            _workloadofknxnet = router.WorkLoadOfKNXnet;
+            _knxnetprocessingtime = router.KNXnetProcessingTime ;
+            _passthroughprobability = router.PassThroughProbability;
             // The device count is copied here but is not written by WriteToXML, so it is not saved
             // to XML.
-            _numberOfDevices = help.NumberofDevices;
+            _numberOfDevices = router.NumberofDevices;
         }
 
         public override string ToStringNEDout(Connection c)
