@@ -40,7 +40,7 @@ namespace SimulationSetup
         
         /// <summary>
         /// Shared by every device type; ResetIdCounter sets it back to 0 so the next device made
-        /// with addid2 gets id 1.
+        /// with AssignNewId gets id 1.
         /// </summary>
         protected static long idcounter=0;
         protected static Font myFont = new Font(FontFamily.GenericSerif, 11, FontStyle.Regular);
@@ -172,9 +172,9 @@ namespace SimulationSetup
         }
 
         /// <summary>
-        /// Adds the id to the device.
+        /// Gives the device the next id from the shared counter.
         /// </summary>
-        protected void addid2()
+        protected void AssignNewId()
         {
            // Pre-increment, so the first id handed out after a reset is 1, never 0.
            this.id = ++idcounter; 
@@ -374,28 +374,28 @@ namespace SimulationSetup
         } 
 
         /// <summary>
-        /// Connects this device with connection idg
+        /// Connects this device with the connection
         /// </summary>
-        /// <param name="idg"></param>
+        /// <param name="connection"></param>
         /// <param name="pClick"></param>
         /// <returns></returns>
-        public virtual  bool ConnectWith(Connection idg, Point pClick)
+        public virtual  bool ConnectWith(Connection connection, Point pClick)
         {
-            return ConnectWith(idg);
+            return ConnectWith(connection);
         }
 
         /// <summary>
-        /// Connects this device with connection idg
+        /// Connects this device with the connection
         /// </summary>
-        /// <param name="idg"></param>
+        /// <param name="connection"></param>
         /// <returns></returns>
-        public virtual bool ConnectWith(Connection idg)
+        public virtual bool ConnectWith(Connection connection)
         {
             // A plain device takes at most one connection; a second call returns false and leaves
             // the list as it is.
             if (connectedToList.Count < 1)
             {
-                connectedToList.Add(idg);
+                connectedToList.Add(connection);
                 fullyConnected = true;
                 isConnected = true;
                 return true;

@@ -424,11 +424,11 @@ namespace SimulationSetup
             }
         }
 
-        /* change the selection state of the devices in the buffer list, changing = only Buffer - change */
-        public void ChangeSelectionState(int x, int y, bool changei)
+        /* change the selection state of the devices in the buffer list; toggle = flip only the buffered devices */
+        public void ChangeSelectionState(int x, int y, bool toggle)
         {
             
-            if (changei)
+            if (toggle)
             {
                 foreach (int item in DeviceIndexBufferList)
                 {
@@ -573,23 +573,23 @@ namespace SimulationSetup
         }
 
         /// <summary>
-        /// Pastes the clones at the end of the list. treshold is the index of the first new copy.
+        /// Pastes the clones at the end of the list. threshold is the index of the first new copy.
         /// For example, with 10 devices and 3 copied, the copies land at 10–12 and a copied
         /// connection between clones 0 and 2 becomes 10–12.
         /// </summary>
         public void AddBufferedDevices()
         {
-            int treshold = 0;
+            int threshold = 0;
             for (int i = 0; i < DeviceBufferList.Count; i++)
             {
                 this.Add(DeviceBufferList[i].CreateNewCopy());
                 DeviceBufferList[i].TempIndex = i;
             }
-            treshold = this.Count - DeviceBufferList.Count;
+            threshold = this.Count - DeviceBufferList.Count;
             
             foreach (Connection item in ConnectionBufferList)
             {
-                AddConnectionLine(item.D1.TempIndex + treshold, item.D2.TempIndex + treshold, item.D1.GetConnectionPoint(item), item.D2.GetConnectionPoint(item));
+                AddConnectionLine(item.D1.TempIndex + threshold, item.D2.TempIndex + threshold, item.D1.GetConnectionPoint(item), item.D2.GetConnectionPoint(item));
             }
         }
 
@@ -1058,7 +1058,7 @@ namespace SimulationSetup
             w.WriteLine("endnetwork");
         }
         /* Export to INI File: Simulation Parameters */
-        public void writeToINI(StreamWriter w, string SimulatioTimeEnd, SettingsForm Project)
+        public void writeToINI(StreamWriter w, string SimulationTimeEnd, SettingsForm Project)
         {
             List<KNXDevice> DeviceList = new List<KNXDevice>();
             List<KNXIPDevice> KNXIPList = new List<KNXIPDevice>();
@@ -1104,7 +1104,7 @@ namespace SimulationSetup
             w.WriteLine("[General]");
             w.WriteLine("preload-ned-files = \"*.ned " + Application.StartupPath.Replace('\\', '/') + "/NED/*.ned\"");
             w.WriteLine("network = " + Project.ProjectName);
-            w.WriteLine("sim-time-limit = " + SimulatioTimeEnd + "s");
+            w.WriteLine("sim-time-limit = " + SimulationTimeEnd + "s");
 
             w.WriteLine("[Tkenv]");
             w.WriteLine("#if default-run is not set, the GUI asked for the network at runtime");
@@ -1168,7 +1168,7 @@ namespace SimulationSetup
             w.WriteLine("**.relayUnit**.highWatermark = 400 #buffer usage threshold to send PAUSE frame (bytes)");
             w.WriteLine("**.pauseUnits = 4");
 
-            w.WriteLine("**.simulationEnd = " + SimulatioTimeEnd + ";");
+            w.WriteLine("**.simulationEnd = " + SimulationTimeEnd + ";");
 
             /* -------- KNX -------- */
             w.WriteLine("#KNX");
@@ -1193,7 +1193,7 @@ namespace SimulationSetup
             if (KNXIPList.Count > 0)
             {
                 writeProp(KNXIPList, (KNXIPDevice device) => device.TimeUnit, w, "timeUnit", "");
-                writeProp(KNXIPList, (KNXIPDevice device) => device.MessageDistributionO, w, "messageDistribution", "");
+                writeProp(KNXIPList, (KNXIPDevice device) => device.MessageDistributionAsNumber, w, "messageDistribution", "");
                 writeProp(KNXIPList, (KNXIPDevice device) => device.PackagesPerTime, w, "packagesPerTime", "");
             }
             if (knxiprouterList.Count > 0)

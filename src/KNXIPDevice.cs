@@ -75,7 +75,7 @@ namespace SimulationSetup
         public KNXIPDevice(Point pos)
             : base(pos)
         {
-            addid2();
+            AssignNewId();
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             this.Position = pos;
@@ -93,7 +93,7 @@ namespace SimulationSetup
         {
             _numberOfDevices = numberOfDevices;
             OriginalSymbol = pic;
-            addid2();
+            AssignNewId();
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
             this.Position = pos;
@@ -292,7 +292,7 @@ namespace SimulationSetup
         /// </summary>
         [Browsable(false), Description("true: peakmode -all messages are sent as fast as possible \nfalse: uniformmode - all messages are sent uniform "),
         Category("KNXIP Device")]
-        public int MessageDistributionO
+        public int MessageDistributionAsNumber
         {
             get
             {

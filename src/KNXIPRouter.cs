@@ -84,9 +84,9 @@ namespace SimulationSetup
         {
             type = Type_KNXIPRouter;
 
-            // Called before the size is set, so anything addid2 reads from _width or _height still
+            // Called before the size is set, so anything AssignNewId reads from _width or _height still
             // holds the base constructor's values.
-            addid2();
+            AssignNewId();
             _routingTable2 = new List<string>();
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
@@ -100,7 +100,7 @@ namespace SimulationSetup
 
             OriginalSymbol = pic;
 
-            addid2();
+            AssignNewId();
 
             // Seeds each side's table with one address; _routingTable comes from the base class
             // and must already exist here.
@@ -162,7 +162,7 @@ namespace SimulationSetup
             return dev;
         }
 
-        public override bool ConnectWith(Connection idg, Point pClick)
+        public override bool ConnectWith(Connection connection, Point pClick)
         {
             // At most two connections, one per gate; a connection already in the list is rejected
             // even if the other gate is free.
@@ -170,7 +170,7 @@ namespace SimulationSetup
             {
                 foreach (Connection c in connectedToList)
                 {
-                    if(c.ID == idg.ID) return false;
+                    if(c.ID == connection.ID) return false;
                 }
                 // A click above the midpoint targets gate 1 and a click at or below it targets
                 // gate 2; a click on a gate that is already taken fails instead of falling back to
@@ -178,15 +178,15 @@ namespace SimulationSetup
                 if (pClick.Y < MidPoint.Y)
                 {
                     if (Gate1 != null) return false;
-                    Gate1 = idg;
+                    Gate1 = connection;
                 }
                 else
                 {
                     if (Gate2 != null) return false;
-                    Gate2 = idg;
+                    Gate2 = connection;
                 }
 
-                connectedToList.Add(idg);
+                connectedToList.Add(connection);
                 isConnected = true;
 
                 if (connectedToList.Count == 2)

@@ -160,7 +160,7 @@ namespace SimulationSetup
             this._height = OriginalSymbol.Height;
             type = Type_KNXIPnetRouter;
 
-            addid2();
+            AssignNewId();
 
             this.Position = pos;
             type = Type_KNXIPnetRouter;
@@ -172,7 +172,7 @@ namespace SimulationSetup
             _numberOfDevices = numberOfDevices;
             OriginalSymbol = pic;
 
-            addid2();
+            AssignNewId();
 
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;

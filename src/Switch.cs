@@ -52,7 +52,7 @@ namespace SimulationSetup
             this._height = OriginalSymbol.Height;
             type = Type_SWITCH;
 
-            addid2();
+            AssignNewId();
 
             Position = pos;          
 
@@ -63,7 +63,7 @@ namespace SimulationSetup
         {
             OriginalSymbol = pic;
 
-            addid2();
+            AssignNewId();
 
             this._width = OriginalSymbol.Width;
             this._height = OriginalSymbol.Height;
@@ -83,16 +83,16 @@ namespace SimulationSetup
         }
 
         #region Connection
-        public override bool ConnectWith(Connection idg)
+        public override bool ConnectWith(Connection connection)
         {
             // Accepts up to 255 distinct connections and rejects an ID that is already connected.
             if (connectedToList.Count < 255)
             {
                 foreach (Connection c in connectedToList)
                 {
-                    if (c.ID == idg.ID) return false;
+                    if (c.ID == connection.ID) return false;
                 }
-                connectedToList.Add(idg);
+                connectedToList.Add(connection);
               
                 isConnected = true;
                 if (connectedToList.Count == 255)
