@@ -375,7 +375,7 @@ namespace SimulationSetup
         }
         #endregion
         #region New
-        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        private void newProjectToolStripMenuItem_Click(object sender, EventArgs e)
         {
             //Open selection box
             settingsForm.tabControl1.SelectedIndex = 1;

@@ -84,7 +84,7 @@ namespace SimulationSetup.Tests
                 settings.Close();
             };
 
-            Menu("fileToolStripMenuItem").DropDownItems["openToolStripMenuItem"].PerformClick();
+            Menu("fileToolStripMenuItem").DropDownItems["newProjectToolStripMenuItem"].PerformClick();
 
             Assert.Equal(1, shownTab);
         }
@@ -131,7 +131,7 @@ namespace SimulationSetup.Tests
                 settings.SaveToNED = true;
                 settings.Close();
             };
-            Menu("fileToolStripMenuItem").DropDownItems["openToolStripMenuItem"].PerformClick();
+            Menu("fileToolStripMenuItem").DropDownItems["newProjectToolStripMenuItem"].PerformClick();
 
             Menu("fileToolStripMenuItem").DropDownItems["saveToolStripMenuItem"].PerformClick();
 
