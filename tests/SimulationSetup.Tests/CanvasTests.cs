@@ -7,8 +7,8 @@ using Xunit;
 namespace SimulationSetup.Tests
 {
     /// <summary>
-    /// Jobs 2 to 7: placing, connecting, selecting, moving, deleting, copying and arranging on
-    /// the canvas of the main window.
+    /// Placing, connecting, selecting, moving, deleting, copying and arranging on the canvas of
+    /// the main window.
     /// </summary>
     public class CanvasTests : CanvasTest
     {

@@ -11,7 +11,7 @@ using MainWindow = SimulationSetup.SimulationSetup;
 namespace SimulationSetup.Tests
 {
     /// <summary>
-    /// Jobs 1, 10, 11, 13, 14, 15 and 16: the main window, its menus and its toolbar.
+    /// The main window, its menus and its toolbar.
     /// </summary>
     public class MainWindowTests : CanvasTest
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace SimulationSetup.Tests
 {
     /// <summary>
-    /// Job 8: the property window and the group address editor.
+    /// The property window and the group address editor.
     /// </summary>
     public class PropertyWindowTests : CanvasTest
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace SimulationSetup.Tests
 {
     /// <summary>
-    /// Job 9: the settings dialog, shown without waiting on it.
+    /// The settings dialog, shown without waiting on it.
     /// </summary>
     public class SettingsTests
     {
