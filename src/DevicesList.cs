@@ -807,7 +807,7 @@ namespace SimulationSetup
         {
             List<KNXIPDevice> DeviceList = new List<KNXIPDevice>();
             List<KNXIPRouter> RouterList = new List<KNXIPRouter>();
-            List<KNXIPnetRouter> knxiprouterList = new List<KNXIPnetRouter>();
+            List<KNXIPnetRouter> knxnetrouterList = new List<KNXIPnetRouter>();
             List<Switch> SwitchList = new List<Switch>();
 
             int index = 1;
@@ -818,7 +818,7 @@ namespace SimulationSetup
                 else if (item is KNXIPRouter)
                     RouterList.Add(item as KNXIPRouter);
                 else if (item is KNXIPnetRouter)
-                    knxiprouterList.Add(item as KNXIPnetRouter);
+                    knxnetrouterList.Add(item as KNXIPnetRouter);
                 else
                     SwitchList.Add(item as Switch);
             }
@@ -919,7 +919,7 @@ namespace SimulationSetup
 
             index = 1;
             w.WriteStartElement("knxnetrouterlist");
-            foreach (KNXIPnetRouter item in knxiprouterList)
+            foreach (KNXIPnetRouter item in knxnetrouterList)
             {
                 w.WriteStartElement("knxnetrouter");
                 w.WriteAttributeString("id", index.ToString());
@@ -950,7 +950,7 @@ namespace SimulationSetup
         {
             List<KNXIPDevice> DeviceList = new List<KNXIPDevice>();
             List<KNXIPRouter> RouterList = new List<KNXIPRouter>();
-            List<KNXIPnetRouter> knxiprouterList = new List<KNXIPnetRouter>();
+            List<KNXIPnetRouter> knxnetrouterList = new List<KNXIPnetRouter>();
             List<Switch> SwitchList = new List<Switch>();
 
             uint index = 1;
@@ -961,7 +961,7 @@ namespace SimulationSetup
                 else if (item is KNXIPRouter)
                     RouterList.Add(item as KNXIPRouter);
                 else if (item is KNXIPnetRouter)
-                    knxiprouterList.Add(item as KNXIPnetRouter);
+                    knxnetrouterList.Add(item as KNXIPnetRouter);
                 else
                     SwitchList.Add(item as Switch);
             }
@@ -987,7 +987,7 @@ namespace SimulationSetup
 
             //knxnetrouters
             index = 1;
-            foreach (KNXIPnetRouter item in knxiprouterList)
+            foreach (KNXIPnetRouter item in knxnetrouterList)
             {
                 w.Write("\tknxnetrouter_");
                 w.Write(index.ToString());
@@ -1063,7 +1063,7 @@ namespace SimulationSetup
             List<KNXDevice> DeviceList = new List<KNXDevice>();
             List<KNXIPDevice> KNXIPList = new List<KNXIPDevice>();
             List<KNXIPRouter> RouterList = new List<KNXIPRouter>();
-            List<KNXIPnetRouter> knxiprouterList = new List<KNXIPnetRouter>();
+            List<KNXIPnetRouter> knxnetrouterList = new List<KNXIPnetRouter>();
             List<Switch> SwitchList = new List<Switch>();
 
             // Each kind is numbered separately from 1, in list order. writeToNED numbers the same
@@ -1088,7 +1088,7 @@ namespace SimulationSetup
                 }
                 else if (item is KNXIPnetRouter)
                 {
-                    knxiprouterList.Add(item as KNXIPnetRouter);
+                    knxnetrouterList.Add(item as KNXIPnetRouter);
                     DeviceList.Add(item as KNXDevice);
                     item._tempID = kindex;
                     kindex += 1;
@@ -1196,12 +1196,12 @@ namespace SimulationSetup
                 writeProp(KNXIPList, (KNXIPDevice device) => device.MessageDistributionAsNumber, w, "messageDistribution", "");
                 writeProp(KNXIPList, (KNXIPDevice device) => device.PackagesPerTime, w, "packagesPerTime", "");
             }
-            if (knxiprouterList.Count > 0)
+            if (knxnetrouterList.Count > 0)
             {
-                writeProp(knxiprouterList, (KNXIPnetRouter device) => device.TPBufferSize, w, "buffersize", "");
-                writeProp(knxiprouterList, (KNXIPnetRouter device) => device.WorkLoadOfKNXnet, w, "workloadofknxnet", "");
-                writeProp(knxiprouterList, (KNXIPnetRouter device) => device.KNXnetProcessingTime, w, "knxnetprocessingtime", "ms");
-                writeProp(knxiprouterList, (KNXIPnetRouter device) => device.PassThroughProbability, w, "passthroughprobability", "");
+                writeProp(knxnetrouterList, (KNXIPnetRouter device) => device.TPBufferSize, w, "buffersize", "");
+                writeProp(knxnetrouterList, (KNXIPnetRouter device) => device.WorkLoadOfKNXnet, w, "workloadofknxnet", "");
+                writeProp(knxnetrouterList, (KNXIPnetRouter device) => device.KNXnetProcessingTime, w, "knxnetprocessingtime", "ms");
+                writeProp(knxnetrouterList, (KNXIPnetRouter device) => device.PassThroughProbability, w, "passthroughprobability", "");
             }
 
             // The XML configuration is expected to sit next to the INI file under the project
